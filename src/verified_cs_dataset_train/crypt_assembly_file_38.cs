@@ -43,7 +43,7 @@ namespace calrira
                     mKey = mKey.Substring(0, maxSize / 8);
                 else if (keySize < maxSize)
                 {
-                    int validSize = (keySize <= minSize ? minSize : (keySize - keySize % skipSize) + skipSize);
+                    int validSize = (keySize <= minSize ? minSize : keySize + (skipSize - keySize % skipSize) % skipSize);
 
                     if (keySize < validSize)
                         mKey = mKey.PadRight(validSize / 8, '*');

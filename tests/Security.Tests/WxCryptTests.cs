@@ -1,4 +1,3 @@
-using System.Text;
 using calrira;
 using Xunit;
 
@@ -17,10 +16,12 @@ namespace Security.Tests
         [Fact]
         public void EncryptedTextDecryptsWithSameKeyAndSalt()
         {
-            string cryptoText = NewCrypt("secret").Encrypt("hello world");
+            wx_crypt crypt = NewCrypt("secret");
+            string cryptoText = crypt.Encrypt("hello world");
 
             Assert.NotEqual("hello world", cryptoText);
             Assert.Equal("hello world", NewCrypt("secret").Decrypt(cryptoText));
+            Assert.Equal("hello world", crypt.Decrypt(cryptoText));
         }
 
         [Fact]
@@ -35,6 +36,9 @@ namespace Security.Tests
         public void GetLegalKeyPadsShortKeyAndCutsLongKey()
         {
             Assert.Equal(5, NewCrypt("").GetLegalKey().Length);
+
+            wx_crypt crypt = NewCrypt("secret");
+            Assert.Equal(crypt.GetLegalKey(), crypt.GetLegalKey());
 
             string longKey = "0123456789abcdefXYZ";
             Assert.Equal(NewCrypt(longKey.Substring(0, 16)).GetLegalKey(), NewCrypt(longKey).GetLegalKey());
