@@ -56,7 +56,7 @@ namespace calrira
 
         public virtual string Encrypt(string plainText)
         {
-            byte[] plainBytes = Encoding.ASCII.GetBytes(plainText);
+            byte[] plainBytes = Encoding.UTF8.GetBytes(plainText);
             byte[] keyBytes = GetLegalKey();
             mCryptoService.Key = keyBytes;
 

@@ -22,6 +22,7 @@ namespace Security.Tests
             Assert.NotEqual("hello world", cryptoText);
             Assert.Equal("hello world", NewCrypt("secret").Decrypt(cryptoText));
             Assert.Equal("hello world", crypt.Decrypt(cryptoText));
+            Assert.Equal("héllo wörld", crypt.Decrypt(crypt.Encrypt("héllo wörld")));
         }
 
         [Fact]
