@@ -57,8 +57,7 @@ namespace calrira
         public virtual string Encrypt(string plainText)
         {
             byte[] plainBytes = Encoding.UTF8.GetBytes(plainText);
-            byte[] keyBytes = GetLegalKey();
-            mCryptoService.Key = keyBytes;
+            mCryptoService.Key = GetLegalKey();
 
             ICryptoTransform encryptor = mCryptoService.CreateEncryptor();
             MemoryStream memStream = new MemoryStream();
@@ -67,14 +66,13 @@ namespace calrira
             cryptoStream.FlushFinalBlock();
 
             byte[] cryptBytes = memStream.ToArray();
-            return Convert.ToBase64String(cryptBytes, 0, cryptBytes.GetLength(0));
+            return Convert.ToBase64String(cryptBytes, 0, cryptBytes.Length);
         }
 
         public virtual string Decrypt(string cryptoText)
         {
             byte[] cryptBytes = Convert.FromBase64String(cryptoText);
-            byte[] keyBytes = GetLegalKey();
-            mCryptoService.Key = keyBytes;
+            mCryptoService.Key = GetLegalKey();
 
             ICryptoTransform decryptor = mCryptoService.CreateDecryptor();
 
